@@ -319,8 +319,7 @@ public class Abilities : MonoBehaviour
         bool found = false;
         bool hallway = false;
         // Steps back toward the player by a third of a unit at a time, up to maxBlinkDist·3 tries,
-        // covering the full blink range. Note the step also runs after a hit, so the checked point
-        // is one step beyond the final posAt.
+        // covering the full blink range; a hit keeps the checked point.
         int loops = maxBlinkDist * 3;
         while (!found && loops > 0)
         {
@@ -353,7 +352,8 @@ public class Abilities : MonoBehaviour
             }
 
             loops -= 1;
-            posAt -= diff.normalized / 3;
+            if (!found)
+                posAt -= diff.normalized / 3;
         }
 
         // Landing in a corridor is refused while fighting. The effect and sound still play at

@@ -51,7 +51,7 @@ public class Boss : Enemy
         if (sight.distance >= enemySight * indSight * 0.5f)
         {
             lookDir.Normalize();
-            enemy.velocity = new Vector2(lookDir.x * levelInfo.getEnemySpeed(), lookDir.y * levelInfo.getEnemySpeed()) * indSpeed;
+            enemy.velocity = new Vector2(lookDir.x * levelInfo.getEnemySpeed(), lookDir.y * levelInfo.getEnemySpeed()) * indSpeed * Time.deltaTime;
         }
         else
         {

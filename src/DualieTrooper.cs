@@ -53,8 +53,7 @@ public class DualieTrooper : Miniboss
         float angle = (Random.value - 0.5f) * range * 90;
         Quaternion rot = new Quaternion();
         rot.eulerAngles = aimObject2.eulerAngles + new Vector3(0f, 0f, angle);
-        // Unlike the first gun, this bullet does not scale speed by indBulletSpeed.
-        bulletPool.spawnFromPool("EnemyBullet", aimObject2.position, levelInfo.getEnemyBulletSpeed(), rot);
+        bulletPool.spawnFromPool("EnemyBullet", aimObject2.position, levelInfo.getEnemyBulletSpeed() * indBulletSpeed, rot);
         GameObject obj = Instantiate(blasterEffectPrefab, aimObject2.position, aimObject2.rotation);
         obj.transform.Rotate(new Vector3(0f, 0f, 90f));
         obj.transform.position += obj.transform.up * (-0.1f) + obj.transform.right * 0.2f;

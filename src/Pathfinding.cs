@@ -41,15 +41,15 @@ public class Pathfinding : MonoBehaviour
         // lookup into array must subtract them, and every conversion back to a cell must add them.
         array = new Node[bounds.size.x, bounds.size.y];
 
-        // Rounding the center away from zero, then subtracting half the size, gives the bounds'
-        // lower corner. For example, a center of 2.5 with size 5 gives 3 - 2 = 1.
+        // Rounding the center down, then subtracting half the size, gives the bounds' lower
+        // corner. For example, a center of 2.5 with size 5 gives 2 - 2 = 0.
         if (bounds.center.x < 0)
         {
             xAdj = Mathf.FloorToInt(bounds.center.x);
 
         } else
         {
-            xAdj = Mathf.CeilToInt(bounds.center.x);
+            xAdj = Mathf.FloorToInt(bounds.center.x);
         }
 
         if (bounds.center.y < 0)
@@ -58,7 +58,7 @@ public class Pathfinding : MonoBehaviour
         }
         else
         {
-            yAdj = Mathf.CeilToInt(bounds.center.y);
+            yAdj = Mathf.FloorToInt(bounds.center.y);
 
         }
 
