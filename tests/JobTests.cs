@@ -185,3 +185,179 @@ public class JobTests
         Assert.Equal(124 / 255f, Play.Find("Bar").GetComponent<Image>().color.r, 3);
     }
 }
+
+public class JobTests2
+{
+    static List<string> Sounds() => SceneManager.GetActiveScene().GetRootGameObjects()
+        .Where(g => g.name == "Sound" && g.GetComponent<AudioSource>().isPlaying).Select(g => g.GetComponent<AudioSource>().clip.name).ToList();
+
+    [Fact]
+    public void EnteringARoomLocksItSpawnsWithinTheBudgetAndClearingOpensIt()
+    {
+        LevelInfo level = Play.Game();
+        level.setGodMode();
+        GameObject room = Play.Rooms[1];
+        RoomManager manager = room.GetComponent<RoomManager>();
+        Assert.Equal("NEVER", manager.getState());
+        Play.WalkTo(room.transform.position);
+        Assert.Equal("ACTIVE", manager.getState());
+        List<GameObject> doors = room.transform.Cast<Transform>().Where(t => t.tag == "Door").Select(t => t.gameObject).ToList();
+        Assert.All(doors, d => Assert.True(d.GetComponent<BoxCollider2D>().enabled && d.GetComponent<SpriteRenderer>().color.a == 1));
+        Enemy[] enemies = room.GetComponentsInChildren<Enemy>();
+        Assert.NotEmpty(enemies);
+        Assert.InRange(enemies.Sum(e => e.Difficulty), 10, 43.3f);
+        Assert.Equal(0f, room.transform.Find("Filter").GetComponent<SpriteRenderer>().color.a);
+        Assert.Equal(1f, room.transform.Find("Minimap").GetComponent<Tilemap>().color.a);
+        Assert.Equal(0.3f, Play.Rooms[0].transform.Find("Filter").GetComponent<SpriteRenderer>().color.a);
+
+        Assert.True(Play.Fight(), string.Join(" ", Play.LiveEnemies().Select(e => e.transform.position)) + " hero " + Play.HeroPos);
+        Host.Run(1.2f);
+        Assert.Equal("IDLE", manager.getState());
+        Assert.All(doors, d => Assert.False(d.GetComponent<BoxCollider2D>().enabled));
+    }
+
+    [Fact]
+    public void EnemiesPatrolSpotChaseShootTakeHitsAndDie()
+    {
+        LevelInfo level = Play.Game(setup: l => l.enemyPrefabs = new[] { l.enemyPrefabs[0] });
+        level.setGodMode();
+        GameObject room = Play.Rooms[1];
+        HashSet<string> states = new HashSet<string>();
+        void Watch() { foreach (Enemy e in room.GetComponentsInChildren<Enemy>()) states.Add(Play.Get<string>(e, "state")); }
+        Play.WalkTo(room.transform.position, 20, Watch);
+        List<Enemy> enemies = room.GetComponentsInChildren<Enemy>().ToList();
+        for (int i = 0; i < 300; i++) { Host.Frame(); Watch(); }
+        Assert.Contains("PATROL", states);
+        Assert.Superset(new HashSet<string> { "ALERT", "CHASE" }, states);
+        Assert.True(level.getPlayerHealth() < 9999);
+
+        Enemy target = enemies.OrderBy(e => ((Vector2)e.transform.position - Play.HeroPos).magnitude).First();
+        Play.AimAndFire(target.transform.position);
+        Host.Run(0.1f);
+        Assert.Equal(2, Play.Get<int>(target, "health"));
+        Assert.Equal("st_hurt", target.GetComponent<Animator>().state);
+        Assert.True(Play.Fight());
+        Host.Run(1);
+        Assert.Empty(room.GetComponentsInChildren<Enemy>());
+    }
+
+    [Fact]
+    public void HitsCostHalfAHeartWithGraceAndDeathFadesToTheDeathScreen()
+    {
+        LevelInfo level = Play.Game();
+        void Shot() => BulletPool.Instance.spawnFromPool("EnemyBullet", Play.HeroPos + new Vector2(2, 0), 7, Quaternion.Euler(0, 0, 90));
+        Shot();
+        Host.Run(0.4f);
+        Assert.Equal(5, level.getPlayerHealth());
+        Assert.Equal(new[] { "FullHeart", "FullHeart", "HalfHeart" }, Play.Find("HealthBar").transform.Cast<Transform>().Select(t => t.name));
+        Assert.Equal(2f, Play.Find("CM vcam1").GetComponent<Cinemachine.CinemachineVirtualCamera>().GetCinemachineComponent<Cinemachine.CinemachineBasicMultiChannelPerlin>().m_AmplitudeGain);
+        Shot();
+        Host.Run(0.4f);
+        Assert.Equal(5, level.getPlayerHealth());
+        for (int i = 0; i < 5; i++) { Host.Run(1.2f); Shot(); Host.Run(0.4f); }
+        Assert.Equal(0, level.getPlayerHealth());
+        Host.Run(2);
+        Assert.Equal("Death", Play.Scene);
+        Host.Run(1);
+        Assert.Null(Play.Find("Panel"));
+        Program.Click("Respawn", "respawnGame", null);
+        Host.Run(2);
+        Assert.Equal("Game", Play.Scene);
+        Assert.Equal((1f, 6), (LevelInfo.Instance.getFloor(), LevelInfo.Instance.getPlayerHealth()));
+    }
+
+    [Fact]
+    public void TheExitLeadsOneFloorDeeperAndHarderUntilTheBossRoom()
+    {
+        LevelInfo level = Play.Game(setup: Play.Peaceful);
+        Assert.True(Play.TakeExit());
+        Host.Run(2);
+        Assert.Equal(2f, level.getFloor());
+        Assert.Equal(7, level.getMaxRooms());
+        Assert.Equal("Floor: 2", Play.Find("Status").GetComponent<Text>().text);
+        Host.Run(4);
+        Assert.Equal(7, Play.Rooms.Count);
+        Assert.True(Play.TakeExit());
+        Host.Run(4);
+        Assert.Equal("Floor: 3", Play.Find("Status").GetComponent<Text>().text);
+        Assert.Equal("BossRoom", Play.Rooms.Single().name);
+        Assert.NotNull(GameObject.FindGameObjectWithTag("Boss"));
+    }
+
+    [Fact]
+    public void PauseStopsTimeShowsTheMenuAndQuitsToAFreshRun()
+    {
+        LevelInfo level = Play.Game();
+        AudioSource music = Play.Find("Music").GetComponent<AudioSource>();
+        Play.Press("P");
+        Assert.Equal(0, Time.timeScale);
+        Assert.NotNull(Play.Find("PauseMenu"));
+        Assert.False(music.isPlaying);
+        float time = Time.time;
+        Play.Hold("D", 1);
+        Assert.Equal((time, 0f), (Time.time, Play.HeroPos.x));
+        Program.Click("PauseMenu", "resumeGame", null);
+        Assert.Equal(1, Time.timeScale);
+        Assert.Null(Play.Find("PauseMenu"));
+        Assert.True(music.isPlaying);
+        Play.Press("Escape");
+        Program.Click("PauseMenu", "quitToMenu", null);
+        Host.Frame();
+        Assert.Equal("Menu", Play.Scene);
+        Assert.True(LevelInfo.Instance == null);
+        Assert.False(music.isPlaying);
+    }
+
+    [Fact]
+    public void BarrelsCrackAndBreakAndExplosiveBarrelsHurtWhatIsNear()
+    {
+        LevelInfo level = Play.Game(setup: l => { Play.Peaceful(l); l.barrelSpawnFactor = 0.5f; l.explBarrelSpawnFactor = 0.3f; });
+        GameObject room = Play.Rooms[1];
+        Play.WalkTo(room.transform.position);
+        Physics2D.queriesStartInColliders = false;
+        Barrel barrel = room.GetComponentsInChildren<Barrel>().First(b => Physics2D.Raycast(Play.HeroPos, (Vector2)b.transform.position - Play.HeroPos).collider.gameObject == b.gameObject);
+        for (int i = 0; i < 2; i++) { Play.AimAndFire(barrel.transform.position); Host.Run(0.5f); }
+        Assert.Equal("box1", barrel.GetComponent<SpriteRenderer>().sprite.name);
+        for (int i = 0; i < 4; i++) { Play.AimAndFire(barrel.transform.position); Host.Run(0.5f); }
+        Assert.True(barrel == null);
+
+        ExplBarrel expl = room.GetComponentsInChildren<ExplBarrel>().First();
+        Vector2 at = expl.transform.position;
+        Vector2 near = new[] { new Vector2(-1.5f, 0), new Vector2(1.5f, 0), new Vector2(0, 1.5f), new Vector2(0, -1.5f) }
+            .Select(d => at + d).First(p => Physics2D.OverlapCircleAll(p, 0.75f).All(c => c.tag != "Object"));
+        Assert.True(Play.WalkTo(near));
+        Play.AimAndFire(at);
+        Host.Run(0.5f);
+        Assert.True(expl == null);
+        Assert.Equal(5, level.getPlayerHealth());
+    }
+
+    [Fact]
+    public void MusicLoopsPausesAndStopsAndEffectsAreRateLimitedAndRepitched()
+    {
+        LevelInfo level = Play.Game();
+        AudioSource music = Play.Find("Music").GetComponent<AudioSource>();
+        Assert.Equal(("dungeonMusic", true, true), (music.clip.name, music.loop, music.isPlaying));
+        Play.AimAndFire(new Vector2(3, 0));
+        Assert.Contains("laser", Sounds());
+        Play.Hold("D", 1);
+        Assert.InRange(Sounds().Count(s => s == "step1"), 2, 3);
+        Play.Press("Space");
+        Assert.Equal(1 / 4.5f, music.pitch, 3);
+        Host.Run(4);
+        Assert.Equal(1f, music.pitch);
+        Play.Press("P");
+        Assert.False(music.isPlaying);
+        Play.Press("P");
+        Assert.True(music.isPlaying);
+    }
+
+    [Fact]
+    public void TheOrbVanishesWhenTouched()
+    {
+        Play.Game();
+        Assert.NotNull(Play.Find("Orb"));
+        Play.WalkTo(new Vector2(4, 4), 5);
+        Assert.Null(Play.Find("Orb"));
+    }
+}

@@ -26,11 +26,46 @@ public static class Play
     }
 
     // The Game scene, faded in and its floor generated.
-    public static LevelInfo Game(int seed = 3)
+    public static LevelInfo Game(int seed = 3, Action<LevelInfo> setup = null)
     {
         Start(2, seed);
+        setup?.Invoke(LevelInfo.Instance);
         Host.Run(4);
         return LevelInfo.Instance;
+    }
+
+    // No enemies and no barrels in the way.
+    public static void Peaceful(LevelInfo level) => level.enemySpawnFactor = level.barrelSpawnFactor = level.explBarrelSpawnFactor = 0;
+
+    public static void AimAndFire(Vector2 target)
+    {
+        Program.Aim(target.x, target.y);
+        Host.Frame();
+        Program.Aim(target.x, target.y);
+        Press("Fire1");
+    }
+
+    public static List<GameObject> LiveEnemies() => GameObject.FindGameObjectsWithTag("Enemy")
+        .Where(e => e.GetComponent<CircleCollider2D>().enabled).ToList();
+
+    // Shoots at the nearest live enemy until none is left.
+    public static bool Fight(float timeout = 60)
+    {
+        for (float t = 0; t < timeout; t += 0.25f)
+        {
+            List<GameObject> enemies = LiveEnemies();
+            if (enemies.Count == 0) return true;
+            AimAndFire(enemies.OrderBy(e => ((Vector2)e.transform.position - HeroPos).magnitude).First().transform.position);
+            Host.Run(0.2f);
+        }
+        return false;
+    }
+
+    // Walks onto the first exit tile.
+    public static bool TakeExit()
+    {
+        var exit = Cells().First(c => c.Value == "stairs").Key;
+        return WalkTo(new Vector2(exit.x + 0.5f, exit.y + 0.5f), 60);
     }
 
     public static string Scene => SceneManager.GetActiveScene().name;
@@ -81,10 +116,12 @@ public static class Play
         return cells;
     }
 
-    static HashSet<(int, int)> Floor() => Cells().Where(c => c.Value == "floor" || c.Value == "stairs").Select(c => c.Key).ToHashSet();
+    // Floor and exit cells that no barrel stands on.
+    static HashSet<(int, int)> Floor() => Cells().Where(c => (c.Value == "floor" || c.Value == "stairs")
+        && !Physics2D.OverlapCircleAll(new Vector2(c.Key.x + 0.5f, c.Key.y + 0.5f), 0.75f).Any(o => o.tag == "Object")).Select(c => c.Key).ToHashSet();
 
     // Walks along floor cells to the cell holding goal, steering with the arrow keys.
-    public static bool WalkTo(Vector2 goal, float timeout = 20)
+    public static bool WalkTo(Vector2 goal, float timeout = 20, Action each = null)
     {
         HashSet<(int, int)> floor = Floor();
         var start = (Mathf.FloorToInt(HeroPos.x), Mathf.FloorToInt(HeroPos.y));
@@ -102,8 +139,9 @@ public static class Play
         for (var c = end; c != start; c = from[c]) route.Insert(0, new Vector2(c.Item1 + 0.5f, c.Item2 + 0.5f));
         route.Insert(0, new Vector2(start.Item1 + 0.5f, start.Item2 + 0.5f));
         float until = Time.unscaledTime + timeout;
+        GameObject hero = Hero;
         foreach (Vector2 p in route)
-            while (Time.unscaledTime < until)
+            while (Time.unscaledTime < until && hero != null)
             {
                 Vector2 d = p - HeroPos;
                 bool x = Math.Abs(d.x) > 0.09f, y = !x && Math.Abs(d.y) > 0.09f;
@@ -111,6 +149,7 @@ public static class Play
                 Program.Press("UpArrow", y && d.y > 0); Program.Press("DownArrow", y && d.y < 0);
                 if (!x && !y) break;
                 Host.Frame();
+                each?.Invoke();
             }
         foreach (string k in new[] { "RightArrow", "LeftArrow", "UpArrow", "DownArrow" }) Program.Press(k, false);
         Host.Frame();
