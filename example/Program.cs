@@ -85,6 +85,7 @@ public static class Program
         if (!g.activeInHierarchy) return;
         Vector3 p = g.transform.position;
         string line = new string(' ', depth * 2) + g.name + (g.tag != "Untagged" ? " [" + g.tag + "]" : "") + F($" ({p.x:F2}, {p.y:F2})");
+        if (g.transform is RectTransform r && r.offsetMax.x != 0) line += F($" right={r.offsetMax.x:F1}");
         if (g.GetComponent<Text>() is Text t) line += " text=\"" + t.text + "\"" + F($" alpha={t.color.a:F2}");
         if (g.GetComponent<Image>() is Image i) line += F($" alpha={i.color.a:F2}");
         if (g.GetComponent<SpriteRenderer>() is SpriteRenderer s) line += F($" alpha={s.color.a:F2}") + (s.sprite != null ? " sprite=" + s.sprite.name : "");
