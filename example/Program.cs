@@ -37,11 +37,16 @@ public static class Program
             case "release": Press(w[1], false); break;
             case "press": Press(w[1], true); Host.Frame(); Press(w[1], false); Host.Frame(); break;
             case "aim": Aim(float.Parse(w[1], inv), float.Parse(w[2], inv)); break;
-            case "click": Click(w[1], w[2], w.Length > 3 ? w[3] : null); break;
+            case "click":
+                // Object names may hold spaces ("Cursor 2"): the longest run of words that names one.
+                int n = Enumerable.Range(2, w.Length - 2).Last(i => i == 2 || GameObject.Find(string.Join(" ", w[1..i])) != null);
+                Click(string.Join(" ", w[1..n]), w[n], w.Length > n + 1 ? w[n + 1] : null);
+                break;
             case "dump":
+                string name = string.Join(" ", w[1..]);
                 foreach (GameObject g in SceneManager.GetActiveScene().GetRootGameObjects())
-                    if (w.Length == 1 || g.name == w[1]) Dump(g, 0);
-                if (w.Length > 1 && GameObject.Find(w[1]) is GameObject one && one.transform.parent != null) Dump(one, 0);
+                    if (w.Length == 1 || g.name == name) Dump(g, 0);
+                if (w.Length > 1 && GameObject.Find(name) is GameObject one && one.transform.parent != null) Dump(one, 0);
                 if (w.Length == 1) foreach (var d in GUI.drawn) Console.WriteLine(F($"cursor {d.texture.name} drawn at ({d.rect.x:F0}, {d.rect.y:F0})"));
                 break;
             default: Console.WriteLine("? commands: wait S, hold K, release K, press K, aim X Y, click OBJECT METHOD [ARG], dump [OBJECT]"); break;
@@ -89,6 +94,9 @@ public static class Program
         if (g.GetComponent<Text>() is Text t) line += " text=\"" + t.text + "\"" + F($" alpha={t.color.a:F2}");
         if (g.GetComponent<Image>() is Image i) line += F($" alpha={i.color.a:F2}");
         if (g.GetComponent<SpriteRenderer>() is SpriteRenderer s) line += F($" alpha={s.color.a:F2}") + (s.sprite != null ? " sprite=" + s.sprite.name : "");
+        if (g.GetComponent<Dropdown>() is Dropdown dd && dd.options.Count > 0) line += " shown=\"" + dd.options[dd.value].text + "\"";
+        if (g.GetComponent<Slider>() is Slider sl) line += F($" value={sl.value:F2}");
+        if (g.GetComponent<Toggle>() is Toggle tg) line += " on=" + tg.isOn;
         if (g.GetComponent<Animator>() is Animator a && a.state != "") line += " state=" + a.state;
         if (g.GetComponent<Rigidbody2D>() is Rigidbody2D rb) line += F($" velocity=({rb.velocity.x:F2}, {rb.velocity.y:F2})");
         if (g.GetComponent<Tilemap>() is Tilemap map) line += " tiles=" + Tiles(map);

@@ -7,8 +7,10 @@ using UnityEngine.Tilemaps;
 using UnityEngine.UI;
 using Xunit;
 
-public class JobTests
+public class JobTests : System.IDisposable
 {
+    public void Dispose() => Assert.Empty(Host.exceptions);
+
     static List<string> Sounds() => SceneManager.GetActiveScene().GetRootGameObjects()
         .Where(g => g.name == "Sound" && g.GetComponent<AudioSource>().isPlaying).Select(g => g.GetComponent<AudioSource>().clip.name).ToList();
 
@@ -186,8 +188,10 @@ public class JobTests
     }
 }
 
-public class JobTests2
+public class JobTests2 : System.IDisposable
 {
+    public void Dispose() => Assert.Empty(Host.exceptions);
+
     static List<string> Sounds() => SceneManager.GetActiveScene().GetRootGameObjects()
         .Where(g => g.name == "Sound" && g.GetComponent<AudioSource>().isPlaying).Select(g => g.GetComponent<AudioSource>().clip.name).ToList();
 

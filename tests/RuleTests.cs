@@ -7,8 +7,10 @@ using UnityEngine.Tilemaps;
 using UnityEngine.UI;
 using Xunit;
 
-public class RuleTests
+public class RuleTests : System.IDisposable
 {
+    public void Dispose() => Assert.Empty(Host.exceptions);
+
     [Fact]
     public void RoomStatesAcceptOnlyTheirNextStates()
     {

@@ -37,7 +37,6 @@ namespace UnityEngine
 
     public class Camera : Behaviour
     {
-        public bool orthographic = true;
         public float orthographicSize = 5;
 
         internal static Camera main => GameObject.FindGameObjectWithTag("MainCamera")?.GetComponent<Camera>();

@@ -62,11 +62,10 @@ namespace UnityEngine
     public class Collider2D : Behaviour
     {
         public bool isTrigger;
-        public Vector2 offset;
 
         internal bool Live => !destroyed && enabled && gameObject.activeInHierarchy && !gameObject.isPrefab;
         internal Rigidbody2D body => GetComponent<Rigidbody2D>();
-        internal Vector2 Centre => (Vector2)transform.position + Shape.Mul(offset, transform.lossyScale);
+        internal Vector2 Centre => transform.position;
         internal virtual IEnumerable<Shape> Shapes(Shape area) { yield break; }
         internal virtual Shape Bounds => new Shape();
 
