@@ -186,14 +186,6 @@ public class JobTests : System.IDisposable
         Assert.Equal(0, level.getForceBar());
         Assert.Equal(124 / 255f, Play.Find("Bar").GetComponent<Image>().color.r, 3);
     }
-}
-
-public class JobTests2 : System.IDisposable
-{
-    public void Dispose() => Assert.Empty(Host.exceptions);
-
-    static List<string> Sounds() => SceneManager.GetActiveScene().GetRootGameObjects()
-        .Where(g => g.name == "Sound" && g.GetComponent<AudioSource>().isPlaying).Select(g => g.GetComponent<AudioSource>().clip.name).ToList();
 
     [Fact]
     public void EnteringARoomLocksItSpawnsWithinTheBudgetAndClearingOpensIt()
