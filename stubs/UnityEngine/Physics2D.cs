@@ -235,7 +235,6 @@ namespace UnityEngine
             }
 
             HashSet<(Collider2D, Collider2D)> overlapping = new HashSet<(Collider2D, Collider2D)>();
-            all = Runtime.colliders.Where(c => c.Live).ToList();
             foreach (Collider2D a in all.Where(c => c.body != null))
             {
                 Shape sa = a.Bounds;
