@@ -156,9 +156,9 @@ public class JobTests : System.IDisposable
     }
 
     [Fact]
-    public void ForcePowersSlowBlinkEchoPushAndFlashWhenShort()
+    public void ForcePowersSlowBlinkEchoDragPushAndFlashWhenShort()
     {
-        LevelInfo level = Play.Game();
+        LevelInfo level = Play.Game(4, l => { Play.Peaceful(l); l.barrelSpawnFactor = 0.5f; });
         Play.Press("Space");
         Assert.Equal(70, level.getForceBar());
         Assert.Equal(120 / 4.5f, level.getEnemySpeed(), 2);
@@ -179,11 +179,29 @@ public class JobTests : System.IDisposable
         Assert.Equal(Vector2.zero, Play.HeroPos);
 
         Host.Run(2.5f);
+        GameObject room = Play.Rooms[1];
+        Play.WalkTo(room.transform.position);
+        Host.Run(1.2f);
+        Transform barrel = room.GetComponentsInChildren<Barrel>().First().transform;
+        Vector2 from = barrel.position;
+        Program.Aim(from.x, from.y);
+        Host.Frame();
+        Program.Aim(from.x, from.y);
+        Program.Press("Fire2", true);
+        Host.Frame();
+        Program.Aim(from.x + 1, from.y + 1);
+        Host.Run(0.3f);
+        Program.Press("Fire2", false);
+        Assert.True(((Vector2)barrel.position - from).magnitude > 0.3f);
+        Assert.InRange(level.getForceBar(), 50, 57);
+
         Program.Aim(Play.HeroPos.x, Play.HeroPos.y);
-        for (int i = 0; i < 3; i++) Play.Press("Alpha2");
-        Assert.Equal(0, level.getForceBar());
+        Host.Frame();
+        for (int i = 0; i < 2; i++) Play.Press("Alpha2");
+        float left = level.getForceBar();
+        Assert.InRange(left, 10, 17);
         Play.Press("Alpha2");
-        Assert.Equal(0, level.getForceBar());
+        Assert.Equal(left, level.getForceBar());
         Assert.Equal(124 / 255f, Play.Find("Bar").GetComponent<Image>().color.r, 3);
     }
 
