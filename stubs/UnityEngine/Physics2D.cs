@@ -208,8 +208,8 @@ namespace UnityEngine
             if (d == Vector2.zero) return new RaycastHit2D();
             foreach (Collider2D c in Live(DefaultLayers))
             {
-                if (c.Bounds.Ray(origin, d) < 0 && !c.Bounds.Contains(origin)) continue;
                 Shape all = c.Bounds;
+                if (all.Ray(origin, d) < 0 && !all.Contains(origin)) continue;
                 foreach (Shape s in c.Shapes(Shape.Box(all.min - new Vector2(1, 1), all.max + new Vector2(1, 1))))
                 {
                     if (!queriesStartInColliders && s.Contains(origin)) continue;
