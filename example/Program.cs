@@ -77,7 +77,7 @@ public static class Program
             ParameterInfo[] ps = m.GetParameters();
             object[] args = ps.Length == 0 ? new object[0] : new[] { Convert.ChangeType(arg, ps[0].ParameterType, inv) };
             try { m.Invoke(b, args); }
-            catch (TargetInvocationException e) { Console.WriteLine("Exception: " + e.InnerException.Message); }
+            catch (TargetInvocationException e) { Host.exceptions.Add(e.InnerException); Console.WriteLine("Exception: " + e.InnerException.Message); }
             return;
         }
         throw new ArgumentException(name + " has no method " + method);

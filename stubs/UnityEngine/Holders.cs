@@ -15,7 +15,7 @@ namespace UnityEngine
         public Font(string name) { this.name = name; }
     }
 
-    public enum FontStyle { Normal, Bold }
+    public enum FontStyle { Bold }
     public enum TextAnchor { MiddleLeft }
 
     public class SpriteRenderer : Behaviour
@@ -56,7 +56,7 @@ namespace UnityEngine
             new AudioClip { name = name, length = (float)lengthSamples / frequency };
     }
 
-    public enum AudioRolloffMode { Logarithmic, Linear }
+    public enum AudioRolloffMode { Linear }
 
     public class AudioSource : Behaviour
     {

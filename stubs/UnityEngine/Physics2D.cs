@@ -175,7 +175,6 @@ namespace UnityEngine
     {
         public Collider2D collider;
         public float distance;
-        public Vector2 point;
     }
 
     public static class Physics2D
@@ -214,7 +213,7 @@ namespace UnityEngine
                 {
                     if (!queriesStartInColliders && s.Contains(origin)) continue;
                     float t = s.Ray(origin, d);
-                    if (t >= 0 && t < hit.distance) hit = new RaycastHit2D { collider = c, distance = t, point = origin + d * t };
+                    if (t >= 0 && t < hit.distance) hit = new RaycastHit2D { collider = c, distance = t };
                 }
             }
             return hit.collider == null ? new RaycastHit2D() : hit;

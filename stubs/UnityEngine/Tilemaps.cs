@@ -8,7 +8,7 @@ namespace UnityEngine.Tilemaps
 
     public class Tile : TileBase
     {
-        public enum ColliderType { None, Sprite, Grid }
+        public enum ColliderType { None, Grid }
         public ColliderType colliderType;
     }
 
