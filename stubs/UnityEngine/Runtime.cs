@@ -172,9 +172,7 @@ namespace UnityEngine
                 if (r.body == null)
                 {
                     routines.Remove(r);
-                    MethodInfo m = Method(r.owner.GetType(), r.method);
-                    try { m.Invoke(r.owner, null); }
-                    catch (TargetInvocationException e) { Report(e.InnerException); }
+                    Send(r.owner, r.method);
                 }
                 else if (!Step(r)) routines.Remove(r);
             }
