@@ -66,6 +66,8 @@ public class Activator : MonoBehaviour
     }
 
     public void changeState(string newState) {
+        // A fade still running gives way to the new one.
+        StopAllCoroutines();
         if(newState == "ACTIVE" || newState == "IDLE") {
             // Visited rooms fade their overlay out quickly, while leaving fades slower to a dim
             // 0.3.
@@ -94,14 +96,14 @@ public class Activator : MonoBehaviour
         while (Mathf.Abs(newColor.a - alpha) > 0.1f)
         {
             if(newColor.a >= alpha) {
-                newColor.a -= fadeSpeed*Time.deltaTime;
+                newColor.a = Mathf.Max(newColor.a - fadeSpeed*Time.deltaTime, alpha);
                 filter.color = newColor;
                 // The minimap alpha is always the inverse of the overlay, so a hidden room also
                 // stays off the minimap.
                 minimapColor.a = 1f - newColor.a;
                 minimap.color = minimapColor;
             } else {
-                newColor.a += fadeSpeed*Time.deltaTime;
+                newColor.a = Mathf.Min(newColor.a + fadeSpeed*Time.deltaTime, alpha);
                 filter.color = newColor;
                 minimapColor.a = 1f - newColor.a;
                 minimap.color = minimapColor;

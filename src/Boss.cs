@@ -129,9 +129,10 @@ public class Boss : Enemy
     protected override void checkLocation()
     {
         Tilemap tilemap = transform.parent.GetComponent<Tilemap>();
-        // Any tile other than the level floor or exit kills the boss; a cell with no tile would
-        // make GetTile return null here.
-        if (tilemap.GetTile<Tile>(tilemap.WorldToCell(enemy.transform.position)).name != levelInfo.getFloorTile().name
+        // Any tile other than the level floor or exit kills the boss, and so does a cell with no
+        // tile.
+        if (tilemap.GetTile<Tile>(tilemap.WorldToCell(enemy.transform.position)) == null
+            || tilemap.GetTile<Tile>(tilemap.WorldToCell(enemy.transform.position)).name != levelInfo.getFloorTile().name
             && tilemap.GetTile<Tile>(tilemap.WorldToCell(enemy.transform.position)).name != levelInfo.getExitTile().name)
         {
             // Destroy is delayed 0.8 s so the dying animation can play.

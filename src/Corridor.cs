@@ -173,6 +173,8 @@ public class Corridor : MonoBehaviour
             {
                 if (isFilter)
                 {
+                    // Switched off at once, so a later try in this frame does not meet its Filter.
+                    furthestRoom.SetActive(false);
                     Destroy(furthestRoom);
                     return false;
                 }

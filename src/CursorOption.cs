@@ -11,8 +11,8 @@ public class CursorOption : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        // Needs an active object named "Cursor" holding CursorScript in the scene.
-        cursorScript = GameObject.Find("Cursor").GetComponent<CursorScript>();
+        // The persistent cursor, not a later scene's duplicate that destroys itself.
+        cursorScript = CursorScript.Instance;
     }
 
     public void setCursor(){

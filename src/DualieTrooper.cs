@@ -204,12 +204,11 @@ public class DualieTrooper : Miniboss
 
     IEnumerator dashing(float dashDir, float dashDur)
     {
-        float dashSpeed = 600;
-        // Assumes 60 frames per second: 0.8 s is 48 frames; speed is scaled by deltaTime, giving
-        // 10 units per second at 60 fps.
-        for (int i = 0; i < dashDur*60; i++)
+        float dashSpeed = 10;
+        // Lasts dashDur seconds at 10 units per second, whatever the frame rate.
+        for (float t = 0; t < dashDur; t += Time.deltaTime)
         {
-            Vector2 dir = new Vector2(Mathf.Cos(dashDir * Mathf.Deg2Rad), Mathf.Sin(dashDir * Mathf.Deg2Rad)) * dashSpeed * Time.deltaTime;
+            Vector2 dir = new Vector2(Mathf.Cos(dashDir * Mathf.Deg2Rad), Mathf.Sin(dashDir * Mathf.Deg2Rad)) * dashSpeed;
 
             enemy.velocity = dir;
             yield return null;

@@ -52,6 +52,9 @@ public class LevelInfo : MonoBehaviour
     private bool isInvinc;
 
     private bool paused;
+    // The running force sense and the values it restores.
+    private Coroutine senseRoutine;
+    private float[] senseOrigValues;
 
     void Awake()
     {
@@ -125,6 +128,12 @@ public class LevelInfo : MonoBehaviour
         // The last entry is the normal pitch, 1, kept alongside the speeds so all seven values
         // share one index layout.
         float[] origValues = {enemySpeed, enemyBulletSpeed, bulletSpeed,enemyFireRate, playerSpeed, playerFireRate, 1f};
+        // A sense still running is replaced, and the values it would restore are kept.
+        if (senseRoutine != null){
+            StopCoroutine(senseRoutine);
+            origValues = senseOrigValues;
+        }
+        senseOrigValues = origValues;
 
         enemySpeed /= factor;
         enemyBulletSpeed /= factor;
@@ -149,9 +158,7 @@ public class LevelInfo : MonoBehaviour
             bullet.GetComponent<Rigidbody2D>().velocity /= factor;
         }
 
-        // Each activation captures the values as they are now, so activating again while slowed
-        // would record already reduced values as the originals.
-        StartCoroutine(deactivateSense(factor,time,origValues));
+        senseRoutine = StartCoroutine(deactivateSense(factor,time,origValues));
         
     }
 
@@ -210,6 +217,7 @@ public class LevelInfo : MonoBehaviour
         playerSpeed = origValues[4];
         playerFireRate = origValues[5];
         SoundManager.Instance.Pitch = 1f;
+        senseRoutine = null;
 
     }
 

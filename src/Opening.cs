@@ -63,7 +63,7 @@ public class Opening : MonoBehaviour
                 StartCoroutine(fadeToBlack());
             }
         }
-        if (Input.GetButtonDown("Fire1")){
+        if (Input.GetButtonDown("Fire1") && !finished){
 
             // A click during the pause skips straight to the next entry.
             if (letterIndex == -1){  //start new text

@@ -154,12 +154,13 @@ public class SoundManager : MonoBehaviour
         float increaseAmount = source.volume / (length * 40);
         float decreaseAmount = source.volume / (length * 20);
         source.volume = 0;
-        for (int i = 0; i < length * 40; i+=1) {
+        // Stops early if the source is destroyed first, as at low frame rates.
+        for (int i = 0; i < length * 40 && source != null; i+=1) {
             source.volume += increaseAmount;
             yield return null;
         }
 
-        for (int i = 0; i < length * 20; i+=1) {
+        for (int i = 0; i < length * 20 && source != null; i+=1) {
             source.volume -= decreaseAmount;
             yield return null;
         }

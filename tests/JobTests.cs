@@ -95,10 +95,12 @@ public class JobTests : System.IDisposable
     [Fact]
     public void FloorGrowsCorridorsAndRoomsUpToTheLimitSealedWithAnExit()
     {
-        LevelInfo level = Play.Game();
+        LevelInfo level = Play.Game(4);
         Assert.Equal(5, level.getMaxRooms());
         Assert.Equal(5, Play.Rooms.Count);
         Assert.True(Play.Rooms[0].GetComponent<RoomManager>().getIsEntry());
+        // A failed try leaves nothing in the way of the next, so each side of the start gets a room.
+        Assert.All(Play.Rooms, r => Assert.InRange(r.transform.position.magnitude, 0, 40));
         var cells = Play.Cells();
         Assert.Contains(cells, c => c.Value == "stairs");
         // Sealed: every floor cell's neighbours hold a tile.
@@ -163,6 +165,8 @@ public class JobTests : System.IDisposable
         Assert.Equal(70, level.getForceBar());
         Assert.Equal(120 / 4.5f, level.getEnemySpeed(), 2);
         Assert.Equal(1 / 4.5f, SoundManager.Instance.Pitch, 2);
+        // A second slowdown while the first runs still restores the original speeds.
+        level.activateSense(4.5f, 3);
         Host.Run(4);
         Assert.Equal(120, level.getEnemySpeed());
         Assert.Equal(1f, SoundManager.Instance.Pitch);

@@ -174,10 +174,14 @@ public class RuleTests : System.IDisposable
         Host.Run(1);
         Assert.True(boss == null);
 
-        Play.Game(setup: l => Scenes.Set(l, "floor", 3));
-        boss = GameObject.FindGameObjectWithTag("Boss").GetComponent<Boss>();
-        boss.transform.position = new Vector3(-9.5f, 7.5f, 0);
-        Host.Frame();
-        Assert.Equal("st_dying", boss.GetComponent<Animator>().state);
+        // On a wall, and on a cell with no tile.
+        foreach (float x in new[] { -9.5f, -12.5f })
+        {
+            Play.Game(setup: l => Scenes.Set(l, "floor", 3));
+            boss = GameObject.FindGameObjectWithTag("Boss").GetComponent<Boss>();
+            boss.transform.position = new Vector3(x, 7.5f, 0);
+            Host.Frame();
+            Assert.Equal("st_dying", boss.GetComponent<Animator>().state);
+        }
     }
 }

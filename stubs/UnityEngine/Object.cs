@@ -137,6 +137,8 @@ namespace UnityEngine
         [NonSerialized] internal bool awoken, started;
 
         public Coroutine StartCoroutine(IEnumerator routine) => Runtime.StartCoroutine(this, routine);
+        public void StopCoroutine(Coroutine routine) => Runtime.StopCoroutine(routine);
+        public void StopAllCoroutines() => Runtime.StopCoroutines(this);
         public void Invoke(string methodName, float time) => Runtime.Invoke(this, methodName, time);
     }
 

@@ -72,6 +72,7 @@ namespace UnityEngine
             public MonoBehaviour owner;
             public IEnumerator body;     // null for an Invoke
             public string method;
+            public Coroutine handle;
             public int frame;
             public float gameTime = float.MinValue, realTime = float.MinValue;
             public bool Due => frame <= Runtime.frame && Time.time >= gameTime && Time.unscaledTime >= realTime;
@@ -136,10 +137,14 @@ namespace UnityEngine
 
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator body)
         {
-            Routine r = new Routine { owner = owner, body = body };
+            Routine r = new Routine { owner = owner, body = body, handle = new Coroutine() };
             if (Step(r)) routines.Add(r);
-            return new Coroutine();
+            return r.handle;
         }
+
+        internal static void StopCoroutine(Coroutine handle) => routines.RemoveAll(r => r.handle == handle);
+
+        internal static void StopCoroutines(MonoBehaviour owner) => routines.RemoveAll(r => r.body != null && r.owner == owner);
 
         internal static void Invoke(MonoBehaviour owner, string method, float time) =>
             routines.Add(new Routine { owner = owner, method = method, gameTime = Time.time + time });
