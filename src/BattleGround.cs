@@ -187,7 +187,7 @@ public class BattleGround : MonoBehaviour
                     continue;
                 }
                 // check if player is on tile
-                if((Vector2)pos == player.position) {
+                if(pos == player.position) {
                     validPos = false;
                 }
                 // check if tile is hallway or tile is wall
@@ -253,7 +253,7 @@ public class BattleGround : MonoBehaviour
                     continue;
                 }
                 // check if player is on tile
-                if((Vector2)pos == player.position) {
+                if(pos == player.position) {
                     validPos = false;
                 }
                 // Unlike enemies, barrels test the player position before the half-unit offset and
@@ -303,7 +303,7 @@ public class BattleGround : MonoBehaviour
                     continue;
                 }
                 // check if player is on tile
-                if((Vector2)pos == player.position) {
+                if(pos == player.position) {
                     validPos = false;
                 }
                 // check if tile is hallway or tile is wall
