@@ -34,7 +34,7 @@ public class BattleGround : MonoBehaviour
     private bool cleared;
     private bool started;
 
-    // minimap tiles
+    // level tiles
     private Tile floorTile;
     private Tile wallTile;
 
@@ -179,10 +179,10 @@ public class BattleGround : MonoBehaviour
                 // compare against cell centres.
                 pos += new Vector2(0.5f, 0.5f);
 
-                Tilemap minimap = transform.parent.GetComponent<Tilemap>();
+                Tilemap tilemap = transform.parent.GetComponent<Tilemap>();
                 // check if tile is empty
-                Tile minimapTile = minimap.GetTile<Tile>(minimap.WorldToCell(pos));
-                if(minimapTile == null) {
+                Tile tile = tilemap.GetTile<Tile>(tilemap.WorldToCell(pos));
+                if(tile == null) {
                     validPos = false;
                     continue;
                 }
@@ -191,7 +191,7 @@ public class BattleGround : MonoBehaviour
                     validPos = false;
                 }
                 // check if tile is hallway or tile is wall
-                string name = minimapTile.name;
+                string name = tile.name;
                 // Only floor tiles qualify; Substring needs a tile name of at least 5 characters.
                 if(!(name == floorTile.name || name.Substring(0, 5) == "floor") ) {
                     validPos = false;
@@ -245,10 +245,10 @@ public class BattleGround : MonoBehaviour
                 float yCoord = (int)UnityEngine.Random.Range(yMin, yMax) + transform.position.y;
                 pos = new Vector2(xCoord, yCoord);
 
-                Tilemap minimap = transform.parent.GetComponent<Tilemap>();
+                Tilemap tilemap = transform.parent.GetComponent<Tilemap>();
                 // check if tile is empty
-                Tile minimapTile = minimap.GetTile<Tile>(minimap.WorldToCell(pos));
-                if(minimapTile == null) {
+                Tile tile = tilemap.GetTile<Tile>(tilemap.WorldToCell(pos));
+                if(tile == null) {
                     validPos = false;
                     continue;
                 }
@@ -260,7 +260,7 @@ public class BattleGround : MonoBehaviour
                 // only keep apart from other barrels.
                 pos += new Vector2(0.5f, 0.5f);
                 // check if tile is hallway or tile is wall
-                string name = minimapTile.name;
+                string name = tile.name;
                 if(!(name == floorTile.name || name.Substring(0, 5) == "floor") ) {
                     validPos = false;
                 }
@@ -295,10 +295,10 @@ public class BattleGround : MonoBehaviour
                 float yCoord = (int)UnityEngine.Random.Range(yMin, yMax) + transform.position.y;
                 pos = new Vector2(xCoord, yCoord);
 
-                Tilemap minimap = transform.parent.GetComponent<Tilemap>();
+                Tilemap tilemap = transform.parent.GetComponent<Tilemap>();
                 // check if tile is empty
-                Tile minimapTile = minimap.GetTile<Tile>(minimap.WorldToCell(pos));
-                if(minimapTile == null) {
+                Tile tile = tilemap.GetTile<Tile>(tilemap.WorldToCell(pos));
+                if(tile == null) {
                     validPos = false;
                     continue;
                 }
@@ -307,7 +307,7 @@ public class BattleGround : MonoBehaviour
                     validPos = false;
                 }
                 // check if tile is hallway or tile is wall
-                string name = minimapTile.name;
+                string name = tile.name;
                 if(!(name == floorTile.name || name.Substring(0, 5) == "floor") ) {
                     validPos = false;
                 }
@@ -353,8 +353,8 @@ public class BattleGround : MonoBehaviour
     public Vector2 spawnExit(Tile exitTile, Tile exitMinimapTile) {
         bool validPos = false;
         Vector2 pos = new Vector2(0, 0);
-        Tilemap minimap = transform.parent.GetComponent<Tilemap>();
-        Tilemap utility = transform.parent.Find("Minimap").GetComponent<Tilemap>();
+        Tilemap tilemap = transform.parent.GetComponent<Tilemap>();
+        Tilemap minimap = transform.parent.Find("Minimap").GetComponent<Tilemap>();
         int maxTries = 1000;
         int tries = 0;
         while(!validPos && tries < maxTries) {
@@ -367,13 +367,13 @@ public class BattleGround : MonoBehaviour
 
             
             // check if tile is empty
-            Tile minimapTile = minimap.GetTile<Tile>(minimap.WorldToCell(pos));
-            if(minimapTile == null) {
+            Tile tile = tilemap.GetTile<Tile>(tilemap.WorldToCell(pos));
+            if(tile == null) {
                 validPos = false;
                 continue;
             }
             // check if tile is hallway or tile is wall
-            string name = minimapTile.name;
+            string name = tile.name;
             if(!(name == floorTile.name || name.Substring(0, 5) == "floor") ) {
                 validPos = false;
             }
@@ -385,8 +385,8 @@ public class BattleGround : MonoBehaviour
         
         // The exit goes on the parent tilemap and its marker on the Minimap child, both at the
         // returned position.
-        minimap.SetTile(minimap.WorldToCell(pos), exitTile);
-        utility.SetTile(utility.WorldToCell(pos), exitMinimapTile);
+        tilemap.SetTile(tilemap.WorldToCell(pos), exitTile);
+        minimap.SetTile(minimap.WorldToCell(pos), exitMinimapTile);
         
         return pos;
     }
