@@ -188,9 +188,9 @@ public class Abilities : MonoBehaviour
         }
         ability3.Play("abilityUse");
 
-        foreach(Collider2D cols in targets)
+        foreach(Collider2D target in targets)
         {
-            if (cols.gameObject.tag == "Object" || cols.gameObject.tag == "Enemy")
+            if (target.gameObject.tag == "Object" || target.gameObject.tag == "Enemy")
             {
                 SoundManager.Instance.playSound(SoundManager.Sound.hold, mousePos);
 
@@ -199,11 +199,11 @@ public class Abilities : MonoBehaviour
 
                 // The direction is from the player toward the cursor, not from the player toward
                 // each target.
-                cols.GetComponent<Rigidbody2D>().velocity = localVel * forceStrength/15;
+                target.GetComponent<Rigidbody2D>().velocity = localVel * forceStrength/15;
 
-                if (cols.tag == "Enemy")
+                if (target.tag == "Enemy")
                 {
-                    cols.GetComponent<Enemy>().immobilize(forceStrength / 1000);
+                    target.GetComponent<Enemy>().immobilize(forceStrength / 1000);
                 }
             }
         }
@@ -236,11 +236,11 @@ public class Abilities : MonoBehaviour
 
         // The pick radius is forceStrength / 1000, so a strength of 300 gives 0.3 units.
         Collider2D[] targets = Physics2D.OverlapCircleAll(mousePos, forceStrength/1000);
-        foreach (Collider2D cols in targets)
+        foreach (Collider2D target in targets)
         {
-            if (cols.gameObject.tag == "Object" || cols.gameObject.tag == "Enemy")
+            if (target.gameObject.tag == "Object" || target.gameObject.tag == "Enemy")
             {
-                dragging.Add(cols.gameObject.GetComponent<Rigidbody2D>());
+                dragging.Add(target.gameObject.GetComponent<Rigidbody2D>());
             }
         }
     }
@@ -337,8 +337,8 @@ public class Abilities : MonoBehaviour
                 {
                     if (node.tag == "Corridor")
                     {
-                        Tilemap graph = node.GetComponent<Tilemap>();
-                        if (graph.GetTile<Tile>(graph.WorldToCell(posAt)) != null && graph.GetTile<Tile>(graph.WorldToCell(posAt)).name == levelInfo.getFloorTile().name)
+                        Tilemap corridorTiles = node.GetComponent<Tilemap>();
+                        if (corridorTiles.GetTile<Tile>(corridorTiles.WorldToCell(posAt)) != null && corridorTiles.GetTile<Tile>(corridorTiles.WorldToCell(posAt)).name == levelInfo.getFloorTile().name)
                         {
                             found = true;
                             hallway = true;

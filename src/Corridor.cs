@@ -69,11 +69,11 @@ public class Corridor : MonoBehaviour
             pos.x += directions[i, 0];
             pos.y += directions[i, 1];
             //Checking for Corridor Collision
-            Tilemap tmpTiles = transform.parent.GetComponent<Tilemap>();
+            Tilemap roomTiles = transform.parent.GetComponent<Tilemap>();
             Tile groundTile = tiles.GetTile<Tile>(pos);
             if (groundTile != null && groundTile.name == RoomTemplates.Instance.floorTile.name)
                 isWall = false;
-            else if (tmpTiles.GetTile<Tile>(tmpTiles.WorldToCell(tiles.CellToWorld(pos))) != null)
+            else if (roomTiles.GetTile<Tile>(roomTiles.WorldToCell(tiles.CellToWorld(pos))) != null)
                 isWall = false;
 
             if (isWall)
@@ -167,9 +167,9 @@ public class Corridor : MonoBehaviour
         bool isFilter = false;
         Vector2[] corners = furthestRoom.GetComponent<RoomManager>().getArea();
         // The new room's own Filter is counted once; a second one means a clash.
-        foreach (Collider2D tile in Physics2D.OverlapAreaAll(corners[0], corners[1]))
+        foreach (Collider2D collider in Physics2D.OverlapAreaAll(corners[0], corners[1]))
         {
-            if (tile.name == "Filter")
+            if (collider.name == "Filter")
             {
                 if (isFilter)
                 {
